@@ -31,7 +31,7 @@ namespace IOT.Common.WPFCore
 		public BrowseGrid()
 		{
 			GridSearch.SetUseSortColumn(this, true);
-			this.MouseDoubleClick += new MouseButtonEventHandler(BrowseGrid_MouseDoubleClick);
+			this.MouseDoubleClick += BrowseGrid_MouseDoubleClick;
             this.DataContextChanged += BrowseGrid_DataContextChanged;
 			this.IsVisibleChanged += BrowseGrid_IsVisibleChanged;
         }
@@ -42,7 +42,7 @@ namespace IOT.Common.WPFCore
 			{
 				if (this.IsVisible && NeedsScroll)
 				{
-					ICollectionView viewSource = CollectionViewSource.GetDefaultView(this.DataContext) as ICollectionView;
+					ICollectionView viewSource = CollectionViewSource.GetDefaultView(this.DataContext);
 					if (viewSource != null && viewSource.CurrentItem != null)
 					{
 						this.ScrollIntoView(viewSource.CurrentItem);
@@ -57,7 +57,7 @@ namespace IOT.Common.WPFCore
 
 		void BrowseGrid_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
-			ICollectionView oldViewSource = CollectionViewSource.GetDefaultView(e.OldValue) as ICollectionView;
+			ICollectionView oldViewSource = CollectionViewSource.GetDefaultView(e.OldValue);
 			if (oldViewSource != null)
 			{
 				// Unhook the old view, so its current-item changes stop scrolling this grid and it
@@ -65,7 +65,7 @@ namespace IOT.Common.WPFCore
 				oldViewSource.CurrentChanged -= this.viewSource_CurrentChanged;
 			}
 
-			ICollectionView newViewSource = CollectionViewSource.GetDefaultView(e.NewValue) as ICollectionView;
+			ICollectionView newViewSource = CollectionViewSource.GetDefaultView(e.NewValue);
 			if (newViewSource != null)
 			{
 				newViewSource.CurrentChanged += this.viewSource_CurrentChanged;
