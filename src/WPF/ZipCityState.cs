@@ -371,9 +371,9 @@ public abstract class ZipCityState<T> : Grid
       return combo;
    }
 
-   protected virtual void SetComboBoxAttributes( ComboBox textBox )
+   protected virtual void SetComboBoxAttributes( ComboBox comboBox )
    {
-      textBox.Margin = new Thickness( 10, 4, 10, 10 );
+      comboBox.Margin = new Thickness( 10, 4, 10, 10 );
    }
 
    /// <summary>

@@ -104,10 +104,10 @@ namespace IOT.Common.WPFCore
         //      Intercept the double click so we can change tabs
         protected virtual void BrowseGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            DependencyObject parent = e.OriginalSource as FrameworkElement;
+            DependencyObject source = e.OriginalSource as FrameworkElement;
             // Only double-clicks inside a row switch tabs. Headers and empty space are ignored,
             // and so is a source that is not a FrameworkElement.
-            if (parent != null && parent.FindVisualAncestors<DataGridRow>().Any())
+            if (source != null && source.FindVisualAncestors<DataGridRow>().Any())
             {
                 // With no tab set, the nearest enclosing TabControl is used. Otherwise it is the
                 // nearest one that contains the tab.
