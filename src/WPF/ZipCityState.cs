@@ -151,11 +151,11 @@ public abstract class ZipCityState<T> : Grid
    /// </summary>
    public ZipCityState()
    {
-      ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 1, GridUnitType.Auto ) } );
+      ColumnDefinitions.Add( new ColumnDefinition { Width = GridLength.Auto } );
       ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 100, GridUnitType.Pixel ) } );
-      ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 1, GridUnitType.Auto ) } );
+      ColumnDefinitions.Add( new ColumnDefinition { Width = GridLength.Auto } );
       ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 1, GridUnitType.Star ) } );
-      ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 1, GridUnitType.Auto ) } );
+      ColumnDefinitions.Add( new ColumnDefinition { Width = GridLength.Auto } );
       ColumnDefinitions.Add( new ColumnDefinition { Width = new GridLength( 50, GridUnitType.Pixel ) } );
 
       // addition must occur before setting auto height & width
